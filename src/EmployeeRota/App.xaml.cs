@@ -1,0 +1,5 @@
+namespace EmployeeRota;
+
+public partial class App : Application
+{
+}
