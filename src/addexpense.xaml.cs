@@ -71,7 +71,7 @@ namespace EmployeeRota.Views
 
                 string szIn = "ExpensesEmployeeDescription:::" + Description.Text + ";;;";
                 szIn = szIn + "ExpensesEmployeeReason:::" + Reason.Text + ";;;";
-                szIn = szIn + "ExpensesEmployeeDateRecieved:::" + DateFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") + ";;;";
+                szIn = szIn + "ExpensesEmployeeDateRecieved:::" + DateFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + ";;;";
                 szIn = szIn + "ExpensesEmployeeMileage:::" + App.mp.Int32Parse(Mileage.Text).ToString() + ";;;";
                 szIn = szIn + "ExpensesEmployeeApproved:::" + szCompleted + ";;;";
                 szIn = szIn + "ExpensesEmployeeRefId:::" + m_szID + ";;;";

@@ -139,8 +139,8 @@ public partial class addmessage : ContentPage
 																  "&szRecipient=" + App.Encrypt(cbRecipient.Items[cbRecipient.SelectedIndex]) +
 																  "&szType=" + App.Encrypt(cbType.Items[cbType.SelectedIndex]) +
 																  "&szNotes=" + App.Encrypt(szNotes) +
-																  "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") +
-																  "&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") +
+																  "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") +
+																  "&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") +
 																  "&TimeLogged=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
 																  false, HandleReturn, HandleFail, true);
 				}

@@ -252,8 +252,8 @@ public partial class broganaddmessage : ContentPage
                 // Both dates are sent as midnight, and the whole record is encrypted before it
                 // goes on the query string. The send button is disabled only after the call is
                 // queued, and HandleFail or an "Error" reply enables it again.
-                App.mp.CallServerFunctionRetry("SendBroganHolidayMessage?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") +
-                    "&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&TimeLogged=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
+                App.mp.CallServerFunctionRetry("SendBroganHolidayMessage?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") +
+                    "&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&TimeLogged=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                     "&Record=" + App.Encrypt(szLog), false, HandleReturn, HandleFail, true);
 				btnSave.IsEnabled = false;
             }
@@ -405,13 +405,13 @@ public partial class broganaddmessage : ContentPage
 		// multi-day check.
 		if ((HolidayTo.Date + new TimeSpan(1, 0, 0, 0)) - HolidayFrom.Date < new TimeSpan(26, 0, 0))
 		{
-			App.mp.CallServerFunctionRetry("GetBroganCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") +
-				"&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=1", false, HandleCover, HandleFail, true);
+			App.mp.CallServerFunctionRetry("GetBroganCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") +
+				"&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=1", false, HandleCover, HandleFail, true);
 		}
 		else
 		{
-			App.mp.CallServerFunctionRetry("GetBroganCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") +
-				"&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=0", false, HandleCover, HandleFail, true);
+			App.mp.CallServerFunctionRetry("GetBroganCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") +
+				"&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=0", false, HandleCover, HandleFail, true);
 		}
 	}
 

@@ -241,7 +241,7 @@ namespace EmployeeRota.Views
                     // splits the record by this field order, so adding, removing or reordering a
                     // field changes what every later position means.
                     szData = (swMobile.SelectedIndex - 1).ToString() + ";;;" + (swIwillhandle.SelectedIndex-1).ToString() + ";;;" + PhoneGivenID[tbMobileGivenTo.SelectedIndex] + ";;;" + PhoneRedirectID[tbPhoneRedirectedTo.SelectedIndex] + ";;;" + (swCar.SelectedIndex - 1).ToString() + ";;;" + tbCar.Text + ";;;" + tbCarKeys.Text + ";;;" + (swLaptop.SelectedIndex - 1).ToString() + ";;;" + tbLaptop.Text + ";;;" + WorkRedirectID[tbWorkHandedTo.SelectedIndex] + ";;;";
-                    App.mp.CallServerFunctionRetry("SendEvretorLeaveMessage?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&TimeLogged=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&Record=" + App.Encrypt(szData), false, HandleReturn, HandleFail, true);
+                    App.mp.CallServerFunctionRetry("SendEvretorLeaveMessage?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&TimeLogged=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&Record=" + App.Encrypt(szData), false, HandleReturn, HandleFail, true);
                     // The button is disabled only after the call starts, to block a second send.
                     // HandleFail and the error path in HandleReturn turn it back on.
                     btnSave.IsEnabled = false;
@@ -385,11 +385,11 @@ namespace EmployeeRota.Views
             // more days gives at least 48 hours and sends nSingle=0.
             if ((HolidayTo.Date + new TimeSpan(1, 0, 0, 0) - HolidayFrom.Date) < new TimeSpan(26, 0, 0))
             {
-                App.mp.CallServerFunctionRetry("GetEvretorLeaveCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=1", false, HandleCover, HandleFail, true);
+                App.mp.CallServerFunctionRetry("GetEvretorLeaveCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=1", false, HandleCover, HandleFail, true);
             }
             else
             {
-                App.mp.CallServerFunctionRetry("GetEvretorLeaveCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=0", false, HandleCover, HandleFail, true);
+                App.mp.CallServerFunctionRetry("GetEvretorLeaveCover?nID=" + m_szID + "&dtFrom=" + HolidayFrom.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&dtTo=" + HolidayTo.Date.Value.ToString("yyyy-MM-dd HH:mm:ss") + "&nSingle=0", false, HandleCover, HandleFail, true);
             }
         }
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core;
 
 namespace EmployeeRota.Views;
 

@@ -1,4 +1,3 @@
-using EmployeeRota.Data;
 
 namespace EmployeeRota.Views;
 

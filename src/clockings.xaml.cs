@@ -6,7 +6,6 @@ using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 
 using EmployeeRota;
-using EmployeeRota.Data;
 
 namespace EmployeeRota.Views;
 
@@ -63,10 +62,10 @@ public partial class clockings : ContentPage
 
     private void Search_Tapped(object sender, EventArgs e)
     {
-        string szFrom = DateFrom.Date.ToString("yyyy-MM-dd 00:00:00");
+        string szFrom = DateFrom.Date.Value.ToString("yyyy-MM-dd 00:00:00");
         // The end date is padded to 23:59:59 and the start to midnight, so clockings on the last
         // chosen day fall inside the range.
-        string szTo = DateTo.Date.ToString("yyyy-MM-dd 23:59:59");
+        string szTo = DateTo.Date.Value.ToString("yyyy-MM-dd 23:59:59");
 
         // A reversed range is rejected here before the report page is opened.
         if(DateTo.Date<DateFrom.Date)

@@ -186,8 +186,8 @@ public partial class expenses : ContentPage
 
     public void Search()
     {
-        string szFrom = DateFrom.Date.ToString("yyyy-MM-dd 00:00:00");
-        string szTo = DateTo.Date.ToString("yyyy-MM-dd 23:59:59");
+        string szFrom = DateFrom.Date.Value.ToString("yyyy-MM-dd 00:00:00");
+        string szTo = DateTo.Date.Value.ToString("yyyy-MM-dd 23:59:59");
 
         if (DateTo.Date < DateFrom.Date)
         {

@@ -1,6 +1,5 @@
 namespace EmployeeRota.Views;
 
-using EmployeeRota.Models;
 using Microsoft.Maui.Controls.Xaml;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -65,7 +64,7 @@ public partial class holidays : ContentPage
     private void Search_Tapped(object sender, EventArgs e)
     {
         //  This will return all holidays for selected staff...
-        string szDT = DateFrom.Date.ToString("yyyy-MM-dd 00:00:00");
+        string szDT = DateFrom.Date.Value.ToString("yyyy-MM-dd 00:00:00");
 
         Navigation.PushAsync(new holidayreport(szDT,m_szID,m_szName));
     }

@@ -101,8 +101,8 @@ namespace EmployeeRota.Views
 
         private void Search_Tapped(System.Object sender, System.EventArgs e)
         {
-            String szFrom = DateFrom.Date.ToString("yyyy-MM-dd 00:00:00");
-            String szTo = DateTo.Date.ToString("yyyy-MM-dd 23:59:59");
+            String szFrom = DateFrom.Date.Value.ToString("yyyy-MM-dd 00:00:00");
+            String szTo = DateTo.Date.Value.ToString("yyyy-MM-dd 23:59:59");
 
             //check to date is not before from date
             if (DateTo.Date < DateFrom.Date)

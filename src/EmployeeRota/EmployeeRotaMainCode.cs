@@ -10,9 +10,10 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
-using CommunityToolkit.Maui.Options;
+#if ANDROID
 using AndroidX.Core.Content;
 using Android.Content;
+#endif
 
 using Firebase.Messaging;
 
