@@ -15,6 +15,25 @@ public static class AppDriver
         return Phone.Start(folder, settings.ToDictionary(s => s.Key, s => s.Value));
     }
 
+    // Starts GPSService in-process on a free loopback port and the app pointed at it.
+    public static (Phone Phone, GPSService.Service Service) StartWithService(string version = "1020", string customer = "Acme Care Ltd", params (string Key, string Value)[] settings)
+    {
+        var web = GPSService.Program.Build(["--urls", "http://127.0.0.1:0", "--version", version, "--customer", customer]);
+        web.StartAsync().GetAwaiter().GetResult();
+        string address = new Uri(web.Urls.First()).Authority;
+        var phone = Start([("IPAddress", address), .. settings]);
+        return (phone, (GPSService.Service)web.Services.GetService(typeof(GPSService.Service)));
+    }
+
+    // From the Home page: opens login, types number and PIN and taps login.
+    public static string Login(this Phone phone, string number, string pin, params string[] texts)
+    {
+        phone.Run("tap btnLogin");
+        phone.Run("type tbName " + number);
+        phone.Run("type tbPassword " + pin);
+        return phone.RunUntil("tap btnLogin", texts);
+    }
+
     // Runs command, then shows the screen until it holds every one of texts (or fails after a while).
     public static string RunUntil(this Phone phone, string command, params string[] texts)
     {
