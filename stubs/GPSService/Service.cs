@@ -2,6 +2,7 @@
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 
 namespace GPSService;
@@ -31,10 +32,8 @@ public sealed partial class Service
             ["GetVersion"] = (f => ";;;" + Version + ";;;" + Customer + ";;;", true),
             ["GetSQLData"] = (f => Rows(Decrypt(f["szSQL"])), true),
         };
-        AddFunctions();
+        AddRotaFunctions();
     }
-
-    partial void AddFunctions();
 
     // The payload for function (its name ends in IncludeProject), or null for HTTP 500: an unknown
     // function or a failing statement.
@@ -110,6 +109,16 @@ public sealed partial class Service
     {
         using SqliteCommand command = Command(sql, values);
         return command.ExecuteNonQuery();
+    }
+
+    // A report page's reply: <body> with one <table>: a header row of Column cells, then a <tr> per
+    // row with its first cells as <td>; tr and td give the rows' and cells' attributes.
+    static string Report(XElement table, string[] header, IEnumerable<string[]> rows, int cells, Func<string[], object> tr = null, Func<string[], object> td = null)
+    {
+        table.Add(new XElement("tr", header.Select(h => new XElement("td", new XAttribute("Column", "Column"), h))));
+        foreach (string[] row in rows)
+            table.Add(new XElement("tr", tr?.Invoke(row), row.Take(cells).Select(c => new XElement("td", td?.Invoke(row), c))));
+        return new XElement("body", table).ToString(SaveOptions.DisableFormatting);
     }
 
     static int Int(IFormCollection form, string name) => int.TryParse(form[name], out int n) ? n : 0;

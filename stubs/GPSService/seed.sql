@@ -35,3 +35,35 @@ CREATE TABLE TEMPLATE_60148 (
 );
 
 CREATE TABLE template_60210 (DOC_ID INTEGER PRIMARY KEY, BlockHolidayRequestsStart TEXT, BlockHolidayRequestsEnd TEXT);
+
+-- Shifts of the rota, each accepted by its employee or not.
+CREATE TABLE Shifts (
+    ShiftID INTEGER PRIMARY KEY,
+    EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    ShiftStart TEXT NOT NULL,
+    ShiftEnd TEXT NOT NULL,
+    Place TEXT NOT NULL DEFAULT '',
+    Accepted INTEGER NOT NULL DEFAULT 0
+);
+INSERT INTO Shifts (EmployeeID, ShiftStart, ShiftEnd, Place, Accepted) VALUES
+    (2, datetime('now', 'start of day', '-2 days', '+8 hours'), datetime('now', 'start of day', '-2 days', '+16 hours'), 'Oak Ward', 1),
+    (2, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+16 hours'), 'Oak Ward', 1),
+    (2, datetime('now', 'start of day', '+3 days', '+14 hours'), datetime('now', 'start of day', '+3 days', '+22 hours'), 'Elm Ward', 0),
+    (2, datetime('now', 'start of day', '+5 days', '+8 hours'), datetime('now', 'start of day', '+5 days', '+16 hours'), 'Oak Ward', 0),
+    (2, datetime('now', 'start of day', '+14 days', '+8 hours'), datetime('now', 'start of day', '+14 days', '+16 hours'), 'Oak Ward', 0),
+    (3, datetime('now', 'start of day', '+2 days', '+7 hours'), datetime('now', 'start of day', '+2 days', '+15 hours'), 'Birch Ward', 0),
+    (3, datetime('now', 'start of day', '+4 days', '+7 hours'), datetime('now', 'start of day', '+4 days', '+15 hours'), 'Birch Ward', 1);
+
+-- Shifts on offer, and the employees' requests for them (1 requested, 0 cancelled).
+CREATE TABLE ShiftOffers (OfferID INTEGER PRIMARY KEY, OfferStart TEXT NOT NULL, OfferEnd TEXT NOT NULL, Place TEXT NOT NULL);
+INSERT INTO ShiftOffers (OfferStart, OfferEnd, Place) VALUES
+    (datetime('now', 'start of day', '+2 days', '+20 hours'), datetime('now', 'start of day', '+3 days', '+8 hours'), 'Night Oak Ward'),
+    (datetime('now', 'start of day', '+6 days', '+8 hours'), datetime('now', 'start of day', '+6 days', '+16 hours'), 'Elm Ward'),
+    (datetime('now', 'start of day', '-3 days', '+8 hours'), datetime('now', 'start of day', '-3 days', '+16 hours'), 'Past Elm Ward');
+CREATE TABLE ShiftRequests (
+    OfferID INTEGER NOT NULL REFERENCES ShiftOffers (OfferID),
+    EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    Status INTEGER NOT NULL,
+    PRIMARY KEY (OfferID, EmployeeID)
+);
+INSERT INTO ShiftRequests VALUES (2, 3, 1);

@@ -83,11 +83,15 @@ public sealed class Phone
                 tabs.CurrentPage = tabs.Children[int.Parse(arg) - 1];
                 return null;
             case "tap":
-                int nth = rest == "" ? 1 : int.Parse(rest);
-                VisualElement target = Find(arg, nth);
-                if (target == null) return "no " + arg + " to tap";
-                if (!target.IsEnabled) return arg + " is disabled";
-                if (target is not IButton button) return arg + " is not a button";
+                // NAME may be a button's text with spaces; a last word that is a number is N.
+                string name = (arg + " " + rest).Trim();
+                int space = name.LastIndexOf(' ');
+                if (space > 0 && int.TryParse(name[(space + 1)..], out int nth)) name = name[..space];
+                else nth = 1;
+                VisualElement target = Find(name, nth);
+                if (target == null) return "no " + name + " to tap";
+                if (!target.IsEnabled) return name + " is disabled";
+                if (target is not IButton button) return name + " is not a button";
                 button.Pressed();
                 button.Released();
                 button.Clicked();
