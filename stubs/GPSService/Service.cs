@@ -33,6 +33,7 @@ public sealed partial class Service
             ["GetSQLData"] = (f => Rows(Decrypt(f["szSQL"])), true),
         };
         AddRotaFunctions();
+        AddReportFunctions();
     }
 
     // The payload for function (its name ends in IncludeProject), or null for HTTP 500: an unknown

@@ -67,3 +67,32 @@ CREATE TABLE ShiftRequests (
     PRIMARY KEY (OfferID, EmployeeID)
 );
 INSERT INTO ShiftRequests VALUES (2, 3, 1);
+
+-- Clockings: ClockOut is NULL while the employee is still clocked in.
+CREATE TABLE Clockings (
+    ClockingID INTEGER PRIMARY KEY,
+    EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    ClockIn TEXT NOT NULL,
+    ClockOut TEXT
+);
+INSERT INTO Clockings (EmployeeID, ClockIn, ClockOut) VALUES
+    (2, datetime('now', 'start of day', '-12 days', '+8 hours'), datetime('now', 'start of day', '-12 days', '+16 hours')),
+    (2, datetime('now', 'start of day', '-5 days', '+8 hours'), datetime('now', 'start of day', '-5 days', '+16 hours', '+30 minutes')),
+    (2, datetime('now', 'start of day', '-3 days', '+14 hours'), datetime('now', 'start of day', '-3 days', '+22 hours')),
+    (2, datetime('now', 'start of day', '-1 days', '+8 hours'), datetime('now', 'start of day', '-1 days', '+12 hours', '+15 minutes')),
+    (2, datetime('now', 'start of day', '+0 days', '+0 hours', '+1 minutes'), NULL),
+    (3, datetime('now', 'start of day', '-2 days', '+7 hours'), datetime('now', 'start of day', '-2 days', '+15 hours'));
+
+-- Holidays taken or booked; an approved holiday request becomes one.
+CREATE TABLE Holidays (
+    HolidayID INTEGER PRIMARY KEY,
+    EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    FirstDay TEXT NOT NULL,
+    LastDay TEXT NOT NULL,
+    Status TEXT NOT NULL
+);
+INSERT INTO Holidays (EmployeeID, FirstDay, LastDay, Status) VALUES
+    (2, date('now', '-40 days'), date('now', '-38 days'), 'Taken'),
+    (2, date('now', '+10 days'), date('now', '+14 days'), 'Booked'),
+    (2, date('now', '+30 days'), date('now', '+30 days'), 'Booked'),
+    (3, date('now', '+10 days'), date('now', '+11 days'), 'Booked');
