@@ -34,6 +34,7 @@ public sealed partial class Service
         };
         AddRotaFunctions();
         AddReportFunctions();
+        AddMessageFunctions();
     }
 
     // The payload for function (its name ends in IncludeProject), or null for HTTP 500: an unknown

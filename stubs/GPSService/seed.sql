@@ -96,3 +96,33 @@ INSERT INTO Holidays (EmployeeID, FirstDay, LastDay, Status) VALUES
     (2, date('now', '+10 days'), date('now', '+14 days'), 'Booked'),
     (2, date('now', '+30 days'), date('now', '+30 days'), 'Booked'),
     (3, date('now', '+10 days'), date('now', '+11 days'), 'Booked');
+
+-- Messages between employees. Actioned: 0 no, 1 yes, 2 authorised, 3 disallowed; Cleared: the
+-- recipient has cleared it from their list.
+CREATE TABLE Messages (
+    MessageID INTEGER PRIMARY KEY,
+    TimeLogged TEXT NOT NULL,
+    SenderID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    SenderName TEXT NOT NULL,
+    RecipientID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    RecipientName TEXT NOT NULL,
+    Type TEXT NOT NULL,
+    Description TEXT NOT NULL DEFAULT '',
+    Notes TEXT NOT NULL DEFAULT '',
+    HolidayFrom TEXT,
+    HolidayTo TEXT,
+    Actioned INTEGER NOT NULL DEFAULT 0,
+    Cleared INTEGER NOT NULL DEFAULT 0
+);
+INSERT INTO Messages (TimeLogged, SenderID, SenderName, RecipientID, RecipientName, Type, Description, Notes, HolidayFrom, HolidayTo, Actioned, Cleared) VALUES
+    (datetime('now', '-2 days'), 1, 'Anne Baker', 2, 'Smith, John', 'General Message', 'Rota change', 'Please check next week', NULL, NULL, 0, 0),
+    (datetime('now', '-4 days'), 3, 'Jane Doe', 2, 'Smith, John', 'General Message', 'Shift swap', 'Can you swap Friday?', NULL, NULL, 1, 0),
+    (datetime('now', '-6 days'), 1, 'Anne Baker', 2, 'Smith, John', 'General Message', 'Old news', 'Cleared already', NULL, NULL, 1, 1),
+    (datetime('now', '-20 days'), 2, 'John Smith', 1, 'Baker, Anne', 'Holiday Request', '', 'Family visit', date('now', '+10 days'), date('now', '+14 days'), 2, 0),
+    (datetime('now', '-1 days'), 2, 'John Smith', 1, 'Baker, Anne', 'Holiday Request', '', 'Long weekend', date('now', '+40 days'), date('now', '+42 days'), 0, 0),
+    (datetime('now', '-8 days'), 3, 'Jane Doe', 1, 'Baker, Anne', 'Holiday Request', '', 'Christmas', date('now', '+60 days'), date('now', '+61 days'), 3, 0);
+
+-- Periods in which no holiday may be requested (checked by the app for some customers).
+INSERT INTO template_60210 (BlockHolidayRequestsStart, BlockHolidayRequestsEnd) VALUES
+    (date('now', '+50 days'), date('now', '+57 days')),
+    (date('now', '+90 days'), date('now', '+91 days'));

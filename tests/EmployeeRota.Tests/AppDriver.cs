@@ -16,13 +16,13 @@ public static class AppDriver
     }
 
     // Starts GPSService in-process on a free loopback port and the app pointed at it.
-    public static (Phone Phone, GPSService.Service Service) StartWithService(string version = "1020", string customer = "Acme Care Ltd", params (string Key, string Value)[] settings)
+    public static (Phone Phone, GPSService.Service Service, string Address) StartWithService(string version = "1020", string customer = "Acme Care Ltd", params (string Key, string Value)[] settings)
     {
         var web = GPSService.Program.Build(["--urls", "http://127.0.0.1:0", "--version", version, "--customer", customer]);
         web.StartAsync().GetAwaiter().GetResult();
         string address = new Uri(web.Urls.First()).Authority;
         var phone = Start([("IPAddress", address), .. settings]);
-        return (phone, (GPSService.Service)web.Services.GetService(typeof(GPSService.Service)));
+        return (phone, (GPSService.Service)web.Services.GetService(typeof(GPSService.Service)), address);
     }
 
     // From the Home page: opens login, types number and PIN and taps login.

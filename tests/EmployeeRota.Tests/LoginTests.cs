@@ -8,7 +8,7 @@ public class LoginTests
     [Fact]
     public void GoodNumberAndPinOpenMainPageAndSubscribeToPushTopics()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
 
         phone.Login("1001", "1234", "== main ==", "lblStaffName: John Smith");
 
@@ -19,7 +19,7 @@ public class LoginTests
     [Fact]
     public void WrongPinAlertsAndLeavesLoginEnabled()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
 
         string screen = phone.Login("1001", "9999", "ALERT Password Authority: Either your username or password has not been recognised");
 
@@ -30,7 +30,7 @@ public class LoginTests
     [Fact]
     public void EmployeeWithoutPinIsToldThePinIsNotSet()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
 
         phone.Login("1003", "", "ALERT Password Authority: PIN has not been set");
     }
@@ -38,7 +38,7 @@ public class LoginTests
     [Fact]
     public void SessionTimesOutBackToHome()
     {
-        var (phone, _) = AppDriver.StartWithService(settings: ("TimeOut", "1"));
+        var (phone, _, _) = AppDriver.StartWithService(settings: ("TimeOut", "1"));
 
         phone.Login("1001", "1234", "== main ==");
         phone.RunUntil("wait 2", "== home ==");
@@ -47,7 +47,7 @@ public class LoginTests
     [Fact]
     public void PortalSettingOfZeroDisablesItsButton()
     {
-        var (phone, _) = AppDriver.StartWithService(settings: ("PortalRota", "0"));
+        var (phone, _, _) = AppDriver.StartWithService(settings: ("PortalRota", "0"));
 
         string screen = phone.Login("1001", "1234", "== main ==");
 
@@ -59,7 +59,7 @@ public class LoginTests
     [Fact]
     public void ServiceOlderThan1012DisablesExpenses()
     {
-        var (phone, _) = AppDriver.StartWithService(version: "1011");
+        var (phone, _, _) = AppDriver.StartWithService(version: "1011");
 
         phone.Login("1001", "1234", "== main ==", "btnExpenses: (expense.png) (disabled)");
     }
@@ -67,7 +67,7 @@ public class LoginTests
     [Fact]
     public void EvretorGetsFourButtonLayout()
     {
-        var (phone, _) = AppDriver.StartWithService(customer: "Evretor", settings: ("PortalMessages", "0"));
+        var (phone, _, _) = AppDriver.StartWithService(customer: "Evretor", settings: ("PortalMessages", "0"));
 
         string screen = phone.Login("1001", "1234", "== main ==");
 

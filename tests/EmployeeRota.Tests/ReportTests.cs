@@ -9,7 +9,7 @@ public class ReportTests
     [Fact]
     public void ClockingsOfTheLastWeekWithHoursAndTotal()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
         phone.Login("1001", "1234", "== main ==");
         phone.RunUntil("tap btnClockings", "== clockings ==");
 
@@ -26,7 +26,7 @@ public class ReportTests
     [Fact]
     public void HolidaysFromTheChosenDateUnderTheEmployeesName()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
         phone.Login("1001", "1234", "== main ==");
         phone.RunUntil("tap btnHolidays", "== holidays ==");
 

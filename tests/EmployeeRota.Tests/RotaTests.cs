@@ -8,7 +8,7 @@ public class RotaTests
 
     static PhoneHost.Phone LoginToRota()
     {
-        var (phone, _) = AppDriver.StartWithService();
+        var (phone, _, _) = AppDriver.StartWithService();
         phone.Login("1001", "1234", "== main ==");
         phone.RunUntil("tap btnRota", "Rota has been published up to " + Publish);
         return phone;
