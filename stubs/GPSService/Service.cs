@@ -35,6 +35,7 @@ public sealed partial class Service
         AddRotaFunctions();
         AddReportFunctions();
         AddMessageFunctions();
+        AddExpenseFunctions();
     }
 
     // The payload for function (its name ends in IncludeProject), or null for HTTP 500: an unknown

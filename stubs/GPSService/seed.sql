@@ -33,6 +33,18 @@ CREATE TABLE TEMPLATE_60148 (
     ExpensesEmployeeImage TEXT,
     ExpensesEmployeeDateApproved TEXT
 );
+INSERT INTO TEMPLATE_60148 (ExpensesEmployeeDescription, ExpensesEmployeeReason, ExpensesEmployeeDateRecieved, ExpensesEmployeeMileage,
+    ExpensesEmployeeApproved, ExpensesEmployeeRefId, ExpensesEmployeeValue, ExpensesEmployeeClientId, ExpensesEmployeeImage, ExpensesEmployeeDateApproved) VALUES
+    ('Train to training day', 'Training', datetime('now', 'start of day', '-3 days'), 0, 0, 2, 1250, 1, '', datetime('now', '-1 days')),
+    ('Client visit mileage', 'Visit', datetime('now', 'start of day', '-1 days'), 42, 0, 2, 0, 2, '', NULL),
+    ('Parking', 'Visit', datetime('now', 'start of day', '-20 days'), 0, 0, 2, 400, 2, '', datetime('now', '-15 days')),
+    ('Taxi', 'Night shift', datetime('now', 'start of day', '-2 days'), 0, 0, 3, 1800, 1, '', NULL);
+
+-- Work groups, and the ones each employee may claim expenses against.
+CREATE TABLE WorkGroups (WorkGroupID INTEGER PRIMARY KEY, Name TEXT NOT NULL);
+INSERT INTO WorkGroups VALUES (1, 'Care Team'), (2, 'Community Visits'), (3, 'Office');
+CREATE TABLE EmployeeWorkGroups (EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID), WorkGroupID INTEGER NOT NULL REFERENCES WorkGroups (WorkGroupID));
+INSERT INTO EmployeeWorkGroups VALUES (2, 1), (2, 2), (3, 1), (1, 3);
 
 CREATE TABLE template_60210 (DOC_ID INTEGER PRIMARY KEY, BlockHolidayRequestsStart TEXT, BlockHolidayRequestsEnd TEXT);
 
