@@ -36,6 +36,7 @@ public sealed partial class Service
         AddReportFunctions();
         AddMessageFunctions();
         AddExpenseFunctions();
+        AddRequestFunctions();
     }
 
     // The payload for function (its name ends in IncludeProject), or null for HTTP 500: an unknown

@@ -8,14 +8,15 @@ CREATE TABLE TEMPLATE_1006 (
     CARERSDefaultProbe TEXT NOT NULL DEFAULT '',
     CARERSEmployeeNo TEXT NOT NULL,
     CARERSFormerResident INTEGER NOT NULL DEFAULT 0,
-    CARERSLineManager INTEGER NOT NULL DEFAULT 0
+    CARERSLineManager INTEGER NOT NULL DEFAULT 0,
+    CARERSSingleDays INTEGER NOT NULL DEFAULT 0
 );
 INSERT INTO TEMPLATE_1006 VALUES
-    (1, 'Baker', 'Anne', '1111', '1000', 0, 0),
-    (2, 'Smith', 'John', '1234', '1001', 0, 1),
-    (3, 'Doe', 'Jane', '4321', '1002', 0, 1),
-    (4, 'Green', 'Peter', '', '1003', 0, 1),
-    (5, 'Leaver', 'Olive', '5555', '1004', 1, 1);
+    (1, 'Baker', 'Anne', '1111', '1000', 0, 0, 3),
+    (2, 'Smith', 'John', '1234', '1001', 0, 1, 2),
+    (3, 'Doe', 'Jane', '4321', '1002', 0, 1, 0),
+    (4, 'Green', 'Peter', '', '1003', 0, 1, 2),
+    (5, 'Leaver', 'Olive', '5555', '1004', 1, 1, 0);
 
 CREATE TABLE TEMPLATE_60144 (DOC_ID INTEGER PRIMARY KEY, RotaPublishDate TEXT NOT NULL);
 INSERT INTO TEMPLATE_60144 VALUES (1, date('now', '+21 days'));
@@ -138,3 +139,37 @@ INSERT INTO Messages (TimeLogged, SenderID, SenderName, RecipientID, RecipientNa
 INSERT INTO template_60210 (BlockHolidayRequestsStart, BlockHolidayRequestsEnd) VALUES
     (date('now', '+50 days'), date('now', '+57 days')),
     (date('now', '+90 days'), date('now', '+91 days'));
+
+-- Holiday and unpaid-leave requests (Kind), with the hand-over answers (0 yes, 1 no, -1 not asked;
+-- employee ids for the hand-overs), awaiting, approved or declined by the line manager.
+CREATE TABLE Requests (
+    RequestID INTEGER PRIMARY KEY,
+    Kind TEXT NOT NULL CHECK (Kind IN ('Holiday', 'Leave')),
+    EmployeeID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    DateFrom TEXT NOT NULL,
+    DateTo TEXT NOT NULL,
+    TimeLogged TEXT NOT NULL,
+    Mobile INTEGER NOT NULL DEFAULT -1,
+    HandleCalls INTEGER NOT NULL DEFAULT -1,
+    MobileGivenTo INTEGER NOT NULL DEFAULT 0,
+    PhoneRedirectedTo INTEGER NOT NULL DEFAULT 0,
+    Car INTEGER NOT NULL DEFAULT -1,
+    CarLeft TEXT NOT NULL DEFAULT '',
+    CarKeys TEXT NOT NULL DEFAULT '',
+    Laptop INTEGER NOT NULL DEFAULT -1,
+    LaptopLeft TEXT NOT NULL DEFAULT '',
+    WorkHandedTo INTEGER NOT NULL DEFAULT 0,
+    ApproverID INTEGER NOT NULL REFERENCES TEMPLATE_1006 (DOC_ID),
+    Status TEXT NOT NULL CHECK (Status IN ('Awaiting', 'Approved', 'Declined')),
+    DeclineReason TEXT NOT NULL DEFAULT ''
+);
+INSERT INTO Requests (Kind, EmployeeID, DateFrom, DateTo, TimeLogged, Mobile, HandleCalls, MobileGivenTo, PhoneRedirectedTo, Car, CarLeft, CarKeys,
+    Laptop, LaptopLeft, WorkHandedTo, ApproverID, Status, DeclineReason) VALUES
+    ('Holiday', 2, datetime('now', 'start of day', '+10 days'), datetime('now', 'start of day', '+14 days'), datetime('now', '-20 days'), 0, 0, 0, 0, 1, '', '', 1, '', 3, 1, 'Approved', ''),
+    ('Holiday', 2, datetime('now', 'start of day', '+40 days'), datetime('now', 'start of day', '+42 days'), datetime('now', '-2 days'), 0, 1, 3, 0, 0, 'Car park', 'Reception', 0, 'Office', 3, 1, 'Awaiting', ''),
+    ('Holiday', 3, datetime('now', 'start of day', '+60 days'), datetime('now', 'start of day', '+61 days'), datetime('now', '-5 days'), 1, -1, 0, 2, 1, '', '', 1, '', 2, 1, 'Declined', 'Short staffed'),
+    ('Leave', 3, datetime('now', 'start of day', '+20 days'), datetime('now', 'start of day', '+20 days'), datetime('now', '-6 days'), 1, -1, 0, 2, 1, '', '', 1, '', 2, 1, 'Approved', ''),
+    ('Leave', 2, datetime('now', 'start of day', '+25 days'), datetime('now', 'start of day', '+26 days'), datetime('now', '-3 days'), 0, 0, 0, 0, 1, '', '', 1, '', 3, 1, 'Awaiting', ''),
+    ('Leave', 2, datetime('now', 'start of day', '-10 days'), datetime('now', 'start of day', '-9 days'), datetime('now', '-15 days'), 0, 0, 0, 0, 1, '', '', 1, '', 3, 1, 'Declined', 'No cover'),
+    ('Holiday', 3, datetime('now', 'start of day', '+70 days'), datetime('now', 'start of day', '+71 days'), datetime('now', '-1 days'), 1, -1, 0, 2, 1, '', '', 1, '', 2, 1, 'Awaiting', ''),
+    ('Leave', 3, datetime('now', 'start of day', '+75 days'), datetime('now', 'start of day', '+75 days'), datetime('now', '-1 days'), 1, -1, 0, 2, 1, '', '', 1, '', 2, 1, 'Awaiting', '');

@@ -251,6 +251,7 @@ public sealed class Phone
     {
         Button b => "[" + b.Text + "]" + (b.IsEnabled ? "" : "(disabled)"),
         Label l => LabelText(l).Trim() + ColourName(l.TextColor),
+        Frame f when f.BackgroundColor != null && NamedColours.TryGetValue(f.BackgroundColor.ToArgbHex(), out string n) && n != "transparent" => "(" + n + ")",
         _ => null,
     };
 
