@@ -51,7 +51,7 @@ public sealed partial class Service
             lock (m_Db) payload = entry.Handler(form);
             return entry.Encrypted ? Encrypt(payload) : payload;
         }
-        catch (Exception e) when (e is SqliteException or FormatException or InvalidOperationException)
+        catch (Exception e)
         {
             Console.Error.WriteLine(function + ": " + e.Message);
             return null;

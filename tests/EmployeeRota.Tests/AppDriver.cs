@@ -34,6 +34,9 @@ public static class AppDriver
         return phone.RunUntil("tap btnLogin", texts);
     }
 
+    // A day relative to today as the pages show dates.
+    public static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
+
     // Runs command, then shows the screen until it holds every one of texts (or fails after a while).
     public static string RunUntil(this Phone phone, string command, params string[] texts)
     {

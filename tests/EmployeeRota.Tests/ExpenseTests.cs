@@ -1,12 +1,11 @@
 using Microsoft.AspNetCore.Http;
 using Xunit;
+using static EmployeeRota.Tests.AppDriver;
 
 namespace EmployeeRota.Tests;
 
 public class ExpenseTests
 {
-    static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
-
     [Fact]
     public void ListShowsThisEmployeesClaimsOfTheRangeWithApproval()
     {

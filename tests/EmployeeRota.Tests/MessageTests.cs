@@ -1,11 +1,10 @@
 using Xunit;
+using static EmployeeRota.Tests.AppDriver;
 
 namespace EmployeeRota.Tests;
 
 public class MessageTests
 {
-    static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
-
     [Fact]
     public void ListShowsReceivedAndSentMessagesAndActionAndClearWork()
     {

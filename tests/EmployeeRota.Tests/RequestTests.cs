@@ -1,4 +1,5 @@
 using Xunit;
+using static EmployeeRota.Tests.AppDriver;
 
 namespace EmployeeRota.Tests;
 
@@ -6,7 +7,6 @@ namespace EmployeeRota.Tests;
 // main page switches to them.
 public class RequestTests
 {
-    static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
     static string Date(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
 
     static string ListButton(string kind) => kind == "holiday" ? "btnMessages" : "btnClockings";
