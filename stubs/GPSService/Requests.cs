@@ -29,18 +29,16 @@ public sealed partial class Service
     string Dependents(int employee) => Rows(
         "SELECT 'Line manager: ', m.CARERSFirstName || ' ', m.CARERSSurname, m.DOC_ID FROM TEMPLATE_1006 e JOIN TEMPLATE_1006 m ON m.DOC_ID = e.CARERSLineManager WHERE e.DOC_ID = $1 " +
         "UNION ALL SELECT 'Employee: ', CARERSFirstName || ' ', CARERSSurname, DOC_ID FROM TEMPLATE_1006 WHERE DOC_ID = $1 " +
-        "UNION ALL SELECT * FROM (SELECT 'Colleague: ', c.CARERSFirstName || ' ', c.CARERSSurname, c.DOC_ID FROM TEMPLATE_1006 e " +
-        "JOIN TEMPLATE_1006 c ON c.CARERSLineManager = e.CARERSLineManager AND c.DOC_ID <> e.DOC_ID AND c.CARERSFormerResident = 0 " +
-        "WHERE e.DOC_ID = $1 ORDER BY c.CARERSSurname, c.CARERSFirstName)", employee);
+        "UNION ALL SELECT * FROM (SELECT 'Colleague: ', FirstName || ' ', Surname, ColleagueID FROM Colleagues " +
+        "WHERE EmployeeID = $1 ORDER BY Surname, FirstName)", employee);
 
     // The absences of employee's colleagues that overlap from..to: holidays, and requests of either
     // kind that were not declined. Each is name, what, first day, last day.
     List<string[]> ColleaguesAway(int employee, string from, string to) => Query(
-        "SELECT c.CARERSFirstName || ' ' || c.CARERSSurname, a.What, strftime('%d/%m/%Y', a.First), strftime('%d/%m/%Y', a.Last) " +
-        "FROM TEMPLATE_1006 e JOIN TEMPLATE_1006 c ON c.CARERSLineManager = e.CARERSLineManager AND c.DOC_ID <> e.DOC_ID AND c.CARERSFormerResident = 0 " +
+        "SELECT c.FirstName || ' ' || c.Surname, a.What, strftime('%d/%m/%Y', a.First), strftime('%d/%m/%Y', a.Last) FROM Colleagues c " +
         "JOIN (SELECT EmployeeID, 'Holiday' AS What, FirstDay AS First, LastDay AS Last FROM Holidays " +
         "UNION ALL SELECT EmployeeID, CASE Kind WHEN 'Holiday' THEN 'Holiday request' ELSE 'Unpaid leave' END, date(DateFrom), date(DateTo) FROM Requests WHERE Status <> 'Declined') a " +
-        "ON a.EmployeeID = c.DOC_ID AND a.First <= date($3) AND a.Last >= date($2) WHERE e.DOC_ID = $1 ORDER BY a.First",
+        "ON a.EmployeeID = c.ColleagueID AND a.First <= date($3) AND a.Last >= date($2) WHERE c.EmployeeID = $1 ORDER BY a.First",
         employee, from, to);
 
     // OK when no colleague is away in the range and, for a single day (nSingle=1), the employee has
@@ -124,8 +122,7 @@ public sealed partial class Service
         Line(r[10] == "0" ? "Company vehicle left at " + r[11] + ", keys at " + r[12] : "No company vehicle");
         Line(r[13] == "0" ? "Laptop left at " + r[14] : "No laptop");
         List<string[]> away = ColleaguesAway(int.Parse(r[16]), r[17], r[18]);
-        foreach (string[] c in Query("SELECT c.CARERSFirstName || ' ' || c.CARERSSurname FROM TEMPLATE_1006 e JOIN TEMPLATE_1006 c ON c.CARERSLineManager = e.CARERSLineManager " +
-            "AND c.DOC_ID <> e.DOC_ID AND c.CARERSFormerResident = 0 WHERE e.DOC_ID = $1 ORDER BY c.CARERSSurname, c.CARERSFirstName LIMIT 5", int.Parse(r[16])))
+        foreach (string[] c in Query("SELECT FirstName || ' ' || Surname FROM Colleagues WHERE EmployeeID = $1 ORDER BY Surname, FirstName LIMIT 5", int.Parse(r[16])))
         {
             Line(c[0], string.Concat(away.Where(a => a[0] == c[0]).Select(a => " - " + a[1] + " " + a[2] + " to " + a[3])));
         }

@@ -18,6 +18,11 @@ INSERT INTO TEMPLATE_1006 VALUES
     (4, 'Green', 'Peter', '', '1003', 0, 1, 2),
     (5, 'Leaver', 'Olive', '5555', '1004', 1, 1, 0);
 
+-- The colleagues of each employee: the current staff under the same line manager.
+CREATE VIEW Colleagues AS
+    SELECT e.DOC_ID AS EmployeeID, c.DOC_ID AS ColleagueID, c.CARERSFirstName AS FirstName, c.CARERSSurname AS Surname
+    FROM TEMPLATE_1006 e JOIN TEMPLATE_1006 c ON c.CARERSLineManager = e.CARERSLineManager AND c.DOC_ID <> e.DOC_ID AND c.CARERSFormerResident = 0;
+
 CREATE TABLE TEMPLATE_60144 (DOC_ID INTEGER PRIMARY KEY, RotaPublishDate TEXT NOT NULL);
 INSERT INTO TEMPLATE_60144 VALUES (1, date('now', '+21 days'));
 
