@@ -80,15 +80,19 @@ namespace EmployeeRota.Views
                         }
 
                         App.mp.CallServerFunctionRetry("GetSQLData?TID=1006&szSQL=" + App.Encrypt("select DOC_ID, CARERSSurname, CARERSFirstName, CARERSDefaultProbe from TEMPLATE_1006 where CARERSFORMERRESIDENT<>1 and CARERSEmployeeNo='" + (tbName.Text ?? "").Replace("'", "''") + "'"), false, (result) => HandleReturn(result), (result) => HandleFail(result), true);
+                        return true;
                     }
                 }
             }
-            return true;
+            return HandleFail(null);
         }
 
         public bool HandleFail(FailData fd)
         {
             DisplayAlert("Communications Problem", "Server not found", "Close");
+            tbName.IsEnabled = true;
+            tbPassword.IsEnabled = true;
+            btnLogin.IsEnabled = true;
             return true;
         }
 

@@ -139,8 +139,8 @@ public partial class requests
                                         // Cell positions 4 and 5 are never shown. Position 4 goes
                                         // to status and position 5 goes to DID. colCount does not
                                         // advance for them, so the visible cells stay side by
-                                        // side. The header row fills both lists too, so status[n]
-                                        // and DID[n] belong to table row n.
+                                        // side. The header row of each table fills both lists too,
+                                        // so the last entry of each belongs to the current row.
                                         if (posCount == 5)
                                         { DID.Add(cell.Value); posCount++; }
                                         else
@@ -172,10 +172,10 @@ public partial class requests
                                     b.HorizontalOptions = LayoutOptions.StartAndExpand;
 
                                     MyButton btn = new MyButton();
-                                    // The row index is kept as text in the tag and parsed back
-                                    // when the button is pressed, because the status and DID lists
-                                    // are indexed by row.
-                                    btn.szTag = rowCount.ToString();
+                                    // The row's index in the status and DID lists, which run on
+                                    // across tables, is kept as text in the tag and parsed back
+                                    // when the button is pressed.
+                                    btn.szTag = (status.Count - 1).ToString();
                                     btn.BackgroundColor = Color.FromArgb(App.mp.m_szColour);
 
                                     btn.BorderColor = Colors.Black;
@@ -183,7 +183,7 @@ public partial class requests
                                     btn.Padding = new Thickness(10, 10, 10, 10);
                                     // A status of "0" means the shift has not been requested yet.
                                     // Any other value offers a cancel instead.
-                                    if (status[rowCount] == "0") { btn.Text = "Request"; } else { btn.Text = "Cancel Request"; }
+                                    if (status[App.mp.Int32Parse(btn.szTag)] == "0") { btn.Text = "Request"; } else { btn.Text = "Cancel Request"; }
 
                                     btn.HorizontalOptions = LayoutOptions.StartAndExpand;
                                     btn.VerticalOptions = LayoutOptions.FillAndExpand;

@@ -46,6 +46,7 @@ public partial class shifts : ContentPage
                 // found there becomes its own Grid, stacked in mainPanel in order.
                 var items = doc.Descendants().ElementAt(0).Descendants();
                 mainPanel.Children.Clear();
+                btnAccept.IsVisible = false;
                 foreach (var el in items)
                 {
                     if (el.Name == "table")
@@ -136,8 +137,8 @@ public partial class shifts : ContentPage
                                                 {
                                                     l1.TextColor = Colors.Red;
                                                     // The Accept button appears only when some cell is
-                                                    // marked red; BrandPage hides it each time the page
-                                                    // is built, and it is never hidden again after that.
+                                                    // marked red; it is hidden again whenever the table
+                                                    // is redrawn.
                                                     btnAccept.IsVisible = true;
                                                 }
                                                 else if (att.Value == "green")

@@ -262,7 +262,7 @@ namespace EmployeeRota
                         using (CryptoStream cryptoStream = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                         {
                             decrypted = new byte[byteArray.Length];
-                            int n = cryptoStream.Read(decrypted, 0, decrypted.Length);
+                            int n = cryptoStream.ReadAtLeast(decrypted, decrypted.Length, false);
                             decrypted = decrypted.Take(n).ToArray();
                         }
                     }

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Firebase.Messaging;
 using Xunit;
 
@@ -24,6 +26,20 @@ public class LoginTests
         string screen = phone.Login("1001", "9999", "ALERT Password Authority: Either your username or password has not been recognised");
 
         Assert.Contains("== login ==", screen);
+        Assert.DoesNotContain("(disabled)", phone.Show());
+    }
+
+    [Fact]
+    public void ServerNotFoundAlertsAndLeavesLoginEnabled()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        string address = listener.LocalEndpoint.ToString();
+        listener.Stop();
+        var phone = AppDriver.Start(("IPAddress", address));
+
+        phone.Login("1001", "1234", "ALERT Communications Problem: Server not found");
+
         Assert.DoesNotContain("(disabled)", phone.Show());
     }
 

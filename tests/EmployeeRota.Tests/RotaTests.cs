@@ -50,4 +50,20 @@ public class RotaTests
         phone.RunUntil("tap Request", "| Night Oak Ward | [Cancel Request] |", "| Elm Ward | [Request] |");
         phone.RunUntil("tap Cancel Request", "| Night Oak Ward | [Request] |");
     }
+
+    [Fact]
+    public void EachOfferButtonFollowsItsOwnRowWhenTheReplyHasSeveralTables()
+    {
+        var phone = LoginToRota();
+        phone.RunUntil("tap btnRequest", "| Elm Ward | [Request] |");
+
+        static string Table(string place, string status) =>
+            "<table><tr><td>Date</td><td>Start</td><td>End</td><td>Place</td><td>Status</td><td>ID</td></tr>" +
+            "<tr><td>" + AppDriver.Day(1) + "</td><td>08:00</td><td>16:00</td><td>" + place + "</td><td>" + status + "</td><td>0</td></tr></table>";
+        phone.Ui.Invoke(() => ((EmployeeRota.Views.requests)phone.CurrentPage).HandleReturn("<body>" + Table("Oak Ward", "0") + Table("Elm Ward", "1") + "</body>"));
+
+        string offers = phone.Show();
+        Assert.Contains("| Oak Ward | [Request] |", offers);
+        Assert.Contains("| Elm Ward | [Cancel Request] |", offers);
+    }
 }
