@@ -83,11 +83,11 @@ public partial class broganleavemessages : ContentPage
 
 		if (szIn != null)
 		{
-			string[][] dd = App.mp.getReturnedRows(szIn);
-			if (dd.Length > 0)
+			string[][] szDat = App.mp.getReturnedRows(szIn);
+			if (szDat.Length > 0)
 			{
 				// Row 0 holds the header, so data rows start at grid row 1.
-				int ye = 1;
+				int nRow = 1;
 
 				Grid myReturnedGrid = new Grid();
 				// Batching defers layout until BatchCommit, so the grid is measured once instead
@@ -100,120 +100,120 @@ public partial class broganleavemessages : ContentPage
 				RowDefinition r1 = new RowDefinition { Height = new GridLength(1, GridUnitType.Star) };
 				myReturnedGrid.RowDefinitions.Add(r1);
 
-				string[] tops = new string[] { "Unpaid Leave", "From", "To", "Status", "View" };
+				string[] Headings = new string[] { "Unpaid Leave", "From", "To", "Status", "View" };
 
-				for (int loop = 0; loop < 5; loop++)
+				for (int loop = 0; loop < Headings.Length; loop++)
 				{
-					StackLayout sneee = new StackLayout();
-					Frame frrr = new Frame { HorizontalOptions = LayoutOptions.Fill, BackgroundColor = Color.FromArgb(App.mp.m_szColour), BorderColor = Colors.Black, Margin = new Thickness(1), Padding = 10 };
-					Label nekkslab = new Label { TextColor = Colors.Black, Margin = new Thickness(0) };
+					StackLayout sp2 = new StackLayout();
+					Frame f2 = new Frame { HorizontalOptions = LayoutOptions.Fill, BackgroundColor = Color.FromArgb(App.mp.m_szColour), BorderColor = Colors.Black, Margin = new Thickness(1), Padding = 10 };
+					Label l2 = new Label { TextColor = Colors.Black, Margin = new Thickness(0) };
 					ColumnDefinition cd1 = new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) };
 					myReturnedGrid.ColumnDefinitions.Add(cd1);
-					nekkslab.VerticalTextAlignment = TextAlignment.Center;
-                    nekkslab.FontAttributes = FontAttributes.Bold;
-					nekkslab.HorizontalTextAlignment = TextAlignment.Start;
-					nekkslab.HorizontalOptions = LayoutOptions.FillAndExpand;
-                    nekkslab.Text = tops[loop];
-					frrr.Content = nekkslab;
-					sneee.Children.Add(frrr);
-					myReturnedGrid.Children.Add(sneee);
-					Grid.SetRow(sneee, (int)0);
-					Grid.SetColumn(sneee, loop);
+					l2.VerticalTextAlignment = TextAlignment.Center;
+                    l2.FontAttributes = FontAttributes.Bold;
+					l2.HorizontalTextAlignment = TextAlignment.Start;
+					l2.HorizontalOptions = LayoutOptions.FillAndExpand;
+                    l2.Text = Headings[loop];
+					f2.Content = l2;
+					sp2.Children.Add(f2);
+					myReturnedGrid.Children.Add(sp2);
+					Grid.SetRow(sp2, 0);
+					Grid.SetColumn(sp2, loop);
 				}
 
-				foreach (string[] row in dd)
+				foreach (string[] row in szDat)
 				{
 					r1 = new RowDefinition { Height = new GridLength(1, GridUnitType.Star) };
 					myReturnedGrid.RowDefinitions.Add(r1);
-					int defmv = 0;
-					int loopcol = 0;
-					string myid = "0";
-					string myType = "General Message";
+					int nCol = 0;
+					int nThisCol = 0;
+					string szMessID = "0";
+					string szMessType = "General Message";
 
 					// Field 0 is skipped, and fields 1 to 4 fill grid columns 0 to 3. Any later
 					// field is read but never drawn. A row with fewer than 10 fields fails when
 					// row[4] or the View handler indexes past its end.
-					foreach (string bit in row)
+					foreach (string cell in row)
 					{
-						if (defmv == 0)
+						if (nCol == 0)
 						{
-							defmv++;
+							nCol++;
 						}
 						else
 						{
-							StackLayout sne = new StackLayout();
-							Label nekslab = new Label { TextColor = Colors.Black, Margin = new Thickness(0) };
-							Frame frrf = new Frame { HorizontalOptions = LayoutOptions.Fill };
+							StackLayout sp = new StackLayout();
+							Label l = new Label { TextColor = Colors.Black, Margin = new Thickness(0) };
+							Frame f = new Frame { HorizontalOptions = LayoutOptions.Fill };
 							// Every cell in a row takes its colour from row[4], whatever column
 							// the cell is in. "Approved" gives green, "Declined" gives red, and
 							// any other value, including pending, gives goldenrod.
 							if (row[4]=="Approved")
-								frrf.BackgroundColor = Colors.PaleGreen;
+								f.BackgroundColor = Colors.PaleGreen;
 							else if (row[4] == "Declined")
-								frrf.BackgroundColor = Colors.PaleVioletRed;
+								f.BackgroundColor = Colors.PaleVioletRed;
 							else
-								frrf.BackgroundColor = Colors.PaleGoldenrod;
+								f.BackgroundColor = Colors.PaleGoldenrod;
 
-							frrf.BorderColor = Colors.Black;
-							frrf.Margin = new Thickness(1);
-							frrf.Padding = 10;
-							nekslab.VerticalTextAlignment = TextAlignment.Center;
-							nekslab.HorizontalTextAlignment = TextAlignment.Start;
-							nekslab.HorizontalOptions = LayoutOptions.FillAndExpand;
-							nekslab.Text = bit;
+							f.BorderColor = Colors.Black;
+							f.Margin = new Thickness(1);
+							f.Padding = 10;
+							l.VerticalTextAlignment = TextAlignment.Center;
+							l.HorizontalTextAlignment = TextAlignment.Start;
+							l.HorizontalOptions = LayoutOptions.FillAndExpand;
+							l.Text = cell;
 							// The Status column (field 4) shows the status and field 0 joined by "
 							// - ". For example, "Approved" and "Smith" give "Approved - Smith".
-							if (defmv == 4)
+							if (nCol == 4)
 							{
-								nekslab.Text = row[4] + " - " + row[0];
+								l.Text = row[4] + " - " + row[0];
 							}
 
-							if (defmv <= 4)
+							if (nCol <= 4)
 							{
-								frrf.Content = nekslab;
-								sne.Children.Add(frrf);
-								myReturnedGrid.Children.Add(sne);
-								Grid.SetRow(sne, ye);
-								Grid.SetColumn(sne, loopcol);
-								defmv++;
-								loopcol++;
+								f.Content = l;
+								sp.Children.Add(f);
+								myReturnedGrid.Children.Add(sp);
+								Grid.SetRow(sp, nRow);
+								Grid.SetColumn(sp, nThisCol);
+								nCol++;
+								nThisCol++;
 							}
 						}
 					}
 
-					StackLayout sne2 = new StackLayout();
-					MyButton btnbn = new MyButton { szTag = myid, szType = myType, Text = "View" };
-					btnbn.HorizontalOptions = LayoutOptions.FillAndExpand;
-					btnbn.VerticalOptions = LayoutOptions.FillAndExpand;
-					btnbn.Pressed += (object sender, EventArgs args) =>
+					StackLayout sp1 = new StackLayout();
+					MyButton b = new MyButton { szTag = szMessID, szType = szMessType, Text = "View" };
+					b.HorizontalOptions = LayoutOptions.FillAndExpand;
+					b.VerticalOptions = LayoutOptions.FillAndExpand;
+					b.Pressed += (object sender, EventArgs args) =>
 					{
 						// The handler captures this row's array, so each View button opens its own
 						// row. The last flag is true only when field 7 is "0", field 8 is not this
 						// user's ID, and field 9 is "Awaiting".
 						Navigation.PushAsync(new broganleaveresponsemessage(m_szID, row[5], row[6], row[7]=="0" && row[8] != m_szID && row[9]=="Awaiting",this));
 					};
-					Frame frrf2 = new Frame { HorizontalOptions = LayoutOptions.Fill };
+					Frame f1 = new Frame { HorizontalOptions = LayoutOptions.Fill };
 					if (row[4] == "Approved")
-						frrf2.BackgroundColor = Colors.PaleGreen;
+						f1.BackgroundColor = Colors.PaleGreen;
 					else if (row[4] == "Declined")
-						frrf2.BackgroundColor = Colors.PaleVioletRed;
+						f1.BackgroundColor = Colors.PaleVioletRed;
 					else
-						frrf2.BackgroundColor = Colors.PaleGoldenrod;
+						f1.BackgroundColor = Colors.PaleGoldenrod;
 					
-					frrf2.BorderColor = Colors.Black;
-					frrf2.Margin = new Thickness(0);
-					frrf2.Padding = new Thickness(0);
-					frrf2.Content = btnbn;
-					sne2.Children.Add(frrf2);
-					myReturnedGrid.Children.Add(sne2);
-					Grid.SetRow(sne2, ye);
-					// loopcol is 4 here only when all four data columns were filled. A shorter row
+					f1.BorderColor = Colors.Black;
+					f1.Margin = new Thickness(0);
+					f1.Padding = new Thickness(0);
+					f1.Content = b;
+					sp1.Children.Add(f1);
+					myReturnedGrid.Children.Add(sp1);
+					Grid.SetRow(sp1, nRow);
+					// nThisCol is 4 here only when all four data columns were filled. A shorter row
 					// puts the View button in an earlier column.
-					Grid.SetColumn(sne2, loopcol);
-					defmv++;
-					loopcol++;
+					Grid.SetColumn(sp1, nThisCol);
+					nCol++;
+					nThisCol++;
 
-					ye++;
+					nRow++;
 				}
 
 				myReturnedGrid.BatchCommit();
