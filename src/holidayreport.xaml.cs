@@ -36,34 +36,34 @@ public partial class holidayreport : ContentPage
             // Anything after the first "</body>" is cut off before parsing, so trailing text from
             // the service cannot break XDocument.Parse; a reply with no "</body>" leaves the panel
             // untouched.
-            int n1 = szHoliday.IndexOf("</body>");
+            int index = szHoliday.IndexOf("</body>");
 
-            if (n1 != -1)
+            if (index != -1)
             {
-                szHoliday = szHoliday.Substring(0, n1 + 7);
+                szHoliday = szHoliday.Substring(0, index + 7);
 
                 var Holidays = XDocument.Parse(szHoliday);
                 // Only descendants of the first element in document order, the root, are walked,
                 // so every table at any depth is visited.
-                var rows = Holidays.Descendants().ElementAt(0).Descendants();
+                var theTables = Holidays.Descendants().ElementAt(0).Descendants();
 
                 mainPanel.Children.Clear();
 
-                foreach (var p in rows)
+                foreach (var Table in theTables)
                 {
-                    if (p.Name == "table")  //holidays found
+                    if (Table.Name == "table")  //holidays found
                     {
-                        foreach (XAttribute pp1 in p.Attributes())
+                        foreach (XAttribute attr in Table.Attributes())
                         {
-                            if (pp1.Name == "empname")
+                            if (attr.Name == "empname")
                             {
-                                if (pp1.Value.Length > 0)
+                                if (attr.Value.Length > 0)
                                 {
                                     Label l = new Label();
 
                                     l.TextColor = Colors.Black;
                                     l.Margin = new Thickness(0);
-                                    l.Text = pp1.Value;
+                                    l.Text = attr.Value;
                                     mainPanel.Children.Add(l);
                                 }
                             }
@@ -71,42 +71,42 @@ public partial class holidayreport : ContentPage
 
                         // Row counter for the current table; row 0 is the header row and decides
                         // how many columns the grid gets.
-                        int n3 = 0;
+                        int i = 0;
                         Grid g = new Grid();
                         g.Margin = new Thickness(0);
                         g.RowSpacing = 0;
                         g.ColumnSpacing = 0;
                         g.Padding = new Thickness(0);
 
-                        foreach (var pp in p.Descendants())
+                        foreach (var TableRow in Table.Descendants())
                         {
-                            if (pp.Name == "tr")
+                            if (TableRow.Name == "tr")
                             {
                                 g.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1.0, GridUnitType.Star) });
 
-                                foreach (XAttribute pp1 in pp.Attributes())
+                                foreach (XAttribute attr in TableRow.Attributes())
                                 {
-                                    if (pp1.Name == "ID")
+                                    if (attr.Name == "ID")
                                     {
                                         // Builds a comma-separated list of row IDs, e.g. rows with
                                         // ID 4 then 9 give "4,9" with no leading comma.
                                         if (IDs == "")
                                         {
-                                            IDs = IDs + pp1.Value;
+                                            IDs = IDs + attr.Value;
                                         }
                                         else
                                         {
-                                            IDs = IDs + "," + pp1.Value;
+                                            IDs = IDs + "," + attr.Value;
                                         }
                                     }
                                 }
 
                                 // Column index restarts for each row, so a row with more cells
                                 // than the first row places cells beyond the defined columns.
-                                int n2 = 0;
-                                foreach (var ppp in pp.Descendants())
+                                int j = 0;
+                                foreach (var TableCell in TableRow.Descendants())
                                 {
-                                    if (ppp.Name == "td")  //find the child elements in the users details
+                                    if (TableCell.Name == "td")  //find the child elements in the users details
                                     {
                                         StackLayout sl = new StackLayout();
                                         Frame f = new Frame();
@@ -114,7 +114,7 @@ public partial class holidayreport : ContentPage
 
                                         // Only the first row is filled with the company colour;
                                         // later rows stay transparent over the background image.
-                                        if (n3 == 0)
+                                        if (i == 0)
                                         {
                                             f.BackgroundColor = Color.FromArgb(App.mp.m_szColour);
                                         }
@@ -132,13 +132,13 @@ public partial class holidayreport : ContentPage
                                         l.TextColor = Colors.Black;
                                         l.Margin = new Thickness(0);
 
-                                        foreach (XAttribute pp1 in ppp.Attributes())
+                                        foreach (XAttribute attr in TableCell.Attributes())
                                         {
-                                            if (pp1.Name == "Column")
+                                            if (attr.Name == "Column")
                                             {
                                                 // A cell is bold only when its Column attribute has
                                                 // the literal value "Column".
-                                                if (pp1.Value == "Column")
+                                                if (attr.Value == "Column")
                                                 {
                                                     l.FontAttributes = FontAttributes.Bold;
                                                 }
@@ -147,7 +147,7 @@ public partial class holidayreport : ContentPage
 
                                         // Columns are defined only while reading the first row,
                                         // one star-width column per header cell.
-                                        if (n3 == 0)
+                                        if (i == 0)
                                         {
                                             g.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
                                         }
@@ -157,20 +157,20 @@ public partial class holidayreport : ContentPage
                                         l.HorizontalOptions = LayoutOptions.FillAndExpand;
                                         // XElement.Value joins the text of all nested nodes, so
                                         // markup inside a cell shows as plain text.
-                                        l.Text = ppp.Value; 
+                                        l.Text = TableCell.Value; 
 
                                         f.Content = l;
                                         sl.Children.Add(f);
 
                                         g.Children.Add(sl);
-                                        Grid.SetRow(sl, n3);
-                                        Grid.SetColumn(sl, n2);
+                                        Grid.SetRow(sl, i);
+                                        Grid.SetColumn(sl, j);
 
-                                        n2 = n2 + 1;
+                                        j = j + 1;
                                     }
                                 }
 
-                                n3 = n3 + 1;
+                                i = i + 1;
                             }
                         }
 
