@@ -41,9 +41,9 @@ public partial class requests
                 mainPanel.Children.Clear();
 
                 // Iterate through the names
-                foreach (XElement na1 in root)
+                foreach (XElement Table in root)
                 {
-                    if (na1.Name == "table")
+                    if (Table.Name == "table")
                     {
                         int rowCount = 0;
                         // add a grid
@@ -53,7 +53,7 @@ public partial class requests
                         g1.Padding = new Thickness(0);
 
                         // Iterate through the rows
-                        foreach (XElement row in na1.Descendants())
+                        foreach (XElement row in Table.Descendants())
                         {
                             if (row.Name == "tr")
                             {

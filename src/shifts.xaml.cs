@@ -47,53 +47,53 @@ public partial class shifts : ContentPage
                 var items = doc.Descendants().ElementAt(0).Descendants();
                 mainPanel.Children.Clear();
                 btnAccept.IsVisible = false;
-                foreach (var el in items)
+                foreach (var Table in items)
                 {
-                    if (el.Name == "table")
+                    if (Table.Name == "table")
                     {
                         int rows = 0;
 
-                        Grid gt = new Grid();
-                        gt.Margin = 0;
-                        gt.RowSpacing = 0;
-                        gt.ColumnSpacing = 0;
-                        gt.Padding = 0;
+                        Grid g = new Grid();
+                        g.Margin = 0;
+                        g.RowSpacing = 0;
+                        g.ColumnSpacing = 0;
+                        g.Padding = 0;
 
                         // Descendants is recursive, so a row or cell inside a nested table would
                         // also be taken into this grid.
-                        foreach (var rr in el.Descendants())
+                        foreach (var TableRow in Table.Descendants())
                         {
-                            if (rr.Name == "tr")
+                            if (TableRow.Name == "tr")
                             {
 
                                 // add a new row
                                 RowDefinition rd = new RowDefinition();
                                 rd.Height = new GridLength(1, GridUnitType.Star);
-                                gt.RowDefinitions.Add(rd);
+                                g.RowDefinitions.Add(rd);
 
-                                foreach (var a in rr.Attributes())
+                                foreach (var attr in TableRow.Attributes())
                                 {
-                                    if (a.Name == "ID")
+                                    if (attr.Name == "ID")
                                     {
                                         // Row IDs are joined with commas, for example "12,15,20",
                                         // in document order.
                                         if(IDs=="")
                                         {
-                                            IDs += a.Value;
+                                            IDs += attr.Value;
                                         }
                                         else
                                         {
-                                            IDs = IDs + "," + a.Value;
+                                            IDs = IDs + "," + attr.Value;
                                         }
                                     }
                                 }
 
                                 int nColumn = 0;
 
-                                foreach (var cc in rr.Descendants())
+                                foreach (var TableCell in TableRow.Descendants())
                                 {
                                     //<td Column="Column3" border="1" COLOUR="red"  BACKCOLOUR="lightpink">text</td>
-                                    if (cc.Name == "td")                                    
+                                    if (TableCell.Name == "td")                                    
                                     {
                                         StackLayout sl = new StackLayout();
                                         sl.HorizontalOptions = LayoutOptions.Fill;
@@ -118,22 +118,22 @@ public partial class shifts : ContentPage
                                         Label l1 = new Label();
                                         l1.TextColor = Colors.Black;
                                         l1.Margin = 0;
-                                        foreach (var att in cc.Attributes())
+                                        foreach (var attr in TableCell.Attributes())
                                         {
-                                            if (att.Name == "Column")
+                                            if (attr.Name == "Column")
                                             {
-                                                if (att.Value == "Column")
+                                                if (attr.Value == "Column")
                                                 {
                                                     l1.FontAttributes = FontAttributes.Bold;
                                                 }
                                             }
-                                            else if(att.Name == "border")
+                                            else if(attr.Name == "border")
                                             {
                                                  
                                             }
-                                            else if (att.Name == "COLOUR")
+                                            else if (attr.Name == "COLOUR")
                                             {
-                                                if (att.Value == "red")
+                                                if (attr.Value == "red")
                                                 {
                                                     l1.TextColor = Colors.Red;
                                                     // The Accept button appears only when some cell is
@@ -141,17 +141,17 @@ public partial class shifts : ContentPage
                                                     // is redrawn.
                                                     btnAccept.IsVisible = true;
                                                 }
-                                                else if (att.Value == "green")
+                                                else if (attr.Value == "green")
                                                 {
                                                     l1.TextColor = Colors.Green;
                                                 }
                                             }
-                                            else if (att.Name == "BACKCOLOUR")
+                                            else if (attr.Name == "BACKCOLOUR")
                                             {
                                                 // A lightpink back colour overrides the header
                                                 // colour too, because attributes are applied after
                                                 // that colour is set.
-                                                if (att.Value == "lightpink")
+                                                if (attr.Value == "lightpink")
                                                 {
                                                     f1.BackgroundColor = Colors.LightPink;
                                                 }
@@ -165,13 +165,13 @@ public partial class shifts : ContentPage
                                         {
                                             ColumnDefinition cd = new ColumnDefinition();
                                             cd.Width = new GridLength(1, GridUnitType.Star);
-                                            gt.ColumnDefinitions.Add(cd);
+                                            g.ColumnDefinitions.Add(cd);
                                         }
 
                                         l1.VerticalTextAlignment = TextAlignment.Center;
                                         l1.HorizontalTextAlignment = TextAlignment.Start;
                                         l1.HorizontalOptions=LayoutOptions.FillAndExpand;
-                                        l1.Text = cc.Value;
+                                        l1.Text = TableCell.Value;
                                         // An empty cell gets a single space, so its label is not
                                         // left without text.
                                         if (l1.Text == "")
@@ -183,7 +183,7 @@ public partial class shifts : ContentPage
 
                                         sl.Children.Add(f1);
 
-                                        gt.Children.Add(sl);
+                                        g.Children.Add(sl);
                                         Grid.SetRow(sl, rows);
                                         Grid.SetColumn(sl, nColumn);
                                         nColumn++;
@@ -196,7 +196,7 @@ public partial class shifts : ContentPage
 
                         // Each table is added as soon as it is built; the scroll view is
                         // re-measured so its new size shows.
-                        mainPanel.Children.Add(gt);
+                        mainPanel.Children.Add(g);
                         myscroll.InvalidateMeasure();
                     }
                 }
