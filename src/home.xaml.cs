@@ -5,7 +5,7 @@ public partial class home : ContentPage
     public home()
     {
         InitializeComponent();
-        App.ip = this;
+        App.homePage = this;
         BrandPage();
         NavigationPage.SetHasNavigationBar(this, false);
     }

@@ -10,7 +10,7 @@ public partial class photo : ContentPage
     {
         InitializeComponent();
         NavigationPage.SetHasNavigationBar(this, false);
-        App.ae = this;
+        App.photoPage = this;
         m_prnt = prnt;
         btnTake.BackgroundColor = Color.FromArgb(App.mp.m_szColour);
     }

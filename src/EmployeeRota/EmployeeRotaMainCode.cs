@@ -34,8 +34,8 @@ namespace EmployeeRota
 
         public static string m_szServiceVer = "";
 		public static string m_szCustomer = "";
-        public static home ip;
-        public static photo ae;
+        public static home homePage;
+        public static photo photoPage;
         public static List<string> szAreaRows;
         public static List<FailData> fds;
 
@@ -246,7 +246,6 @@ namespace EmployeeRota
             }
 
             byte[] decrypted;
-            uint decryptedByteCount = 0;
 
             using (Aes aesObj = Aes.Create())
             {

@@ -12,7 +12,7 @@ namespace EmployeeRota
             m_Timer = Application.Current.Dispatcher.CreateTimer();
             m_Timer.Interval = TimeSpan.FromSeconds(App.mp.m_nTimeOut);
             m_Timer.IsRepeating = false;
-            m_Timer.Tick += (sender, e) => App.ip.Navigation.PopToRootAsync();
+            m_Timer.Tick += (sender, e) => App.homePage.Navigation.PopToRootAsync();
             m_Timer.Start();
         }
     }
