@@ -9,7 +9,7 @@ using Microsoft.Maui.Controls.Shapes;
 
 namespace EmployeeRota.Views
 {
-    [global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute(global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class broganleaveaddmessage : ContentPage
     {
         string m_szID = "-1";

@@ -61,7 +61,7 @@ namespace EmployeeRota.Views
             {
                 // This call only fetches the list: message id 0 and bCheck=0 mark it as a plain
                 // fetch, and a single space is sent as the encrypted decline reason.
-                App.mp.CallServerFunctionRetry("EvretorMessageResponse?nID=" + m_szID + "&nMessID=0&bCheck=0&declinereason=" + App.Encrypt(" "), false, new Func<string, bool>(this.HandleReturn), new Func<FailData, bool>(this.HandleFail), true);
+                App.mp.CallServerFunctionRetry("EvretorMessageResponse?nID=" + m_szID + "&nMessID=0&bCheck=0&declinereason=" + App.Encrypt(" "), false, HandleReturn, HandleFail, true);
             }
             else
             {
@@ -77,7 +77,7 @@ namespace EmployeeRota.Views
         {
             if (App.mp.Int32Parse(m_szID) > 0)
             {
-                App.mp.CallServerFunctionRetry("EvretorMessageResponse?nID=" + m_szID + "&nMessID=" + messid + "&bCheck=" + act + "&declinereason=" + App.Encrypt(declinereason), false, new Func<string, bool>(this.HandleReturn), new Func<FailData, bool>(this.HandleFail), true);
+                App.mp.CallServerFunctionRetry("EvretorMessageResponse?nID=" + m_szID + "&nMessID=" + messid + "&bCheck=" + act + "&declinereason=" + App.Encrypt(declinereason), false, HandleReturn, HandleFail, true);
             }
             else
             {

@@ -35,32 +35,32 @@ public partial class broganresponsemessage : ContentPage
 
     public void BrandPage()
     {
-        lblCompany!.Text = App.mp.m_szName;
-        btnCancel!.BackgroundColor = Color.FromArgb(App.mp.m_szColour);
+        lblCompany.Text = App.mp.m_szName;
+        btnCancel.BackgroundColor = Color.FromArgb(App.mp.m_szColour);
         // The decline reason panel shares visibility with the approve and decline buttons, so a
         // read-only view never shows an editor.
         if (m_buttonEnable)
         {
-            btnAgree!.IsVisible = true;
-            btnDeny!.IsVisible = true;
-            mainPanel3!.IsVisible = true;
+            btnAgree.IsVisible = true;
+            btnDeny.IsVisible = true;
+            mainPanel3.IsVisible = true;
         }
         else
         {
-            btnAgree!.IsVisible = false;
-            btnDeny!.IsVisible = false;
-            mainPanel3!.IsVisible = false;
+            btnAgree.IsVisible = false;
+            btnDeny.IsVisible = false;
+            mainPanel3.IsVisible = false;
         }
     }
 
-    private  void btnAgree_Clicked(object? sender, EventArgs e)
+    private  void btnAgree_Clicked(object sender, EventArgs e)
     {
         // Status code 1 approves with no reason; decline uses 2 with the entered text.
         m_bm.FindMessagesAndCheck(m_szMessID, 1, "");
         Navigation.PopAsync();
     }
 
-    private void btnDeny_Clicked(object? sender, EventArgs e)
+    private void btnDeny_Clicked(object sender, EventArgs e)
     {
         // Decline requires a non-empty reason; whitespace alone still passes this check.
         if (DeclineReason.Text == null || DeclineReason.Text.Length == 0)
@@ -72,7 +72,7 @@ public partial class broganresponsemessage : ContentPage
         }
     }
 
-    private void btnCancel_Clicked(object? sender, EventArgs e)
+    private void btnCancel_Clicked(object sender, EventArgs e)
     {
         Navigation.PopAsync();
     }

@@ -280,12 +280,11 @@ namespace EmployeeRota
                 byte[] byteArray = new byte[size];
                 for (int i = 0; i < Data.Length; i++)
                 {
-                    uint value = (uint)Data[i];
-                    byteArray[i] = (byte)value;
+                    byteArray[i] = (byte)Data[i];
                 }
                 for (int i = Data.Length; i < size; i++)
                 {
-                    byteArray[i] = (byte)0;
+                    byteArray[i] = 0;
                 }
 
                 string szKey = "12345678123456781234567812345678";
