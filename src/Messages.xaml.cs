@@ -135,8 +135,8 @@ public partial class messages : ContentPage
 		RowDefinition row=new RowDefinition();
 		row.Height=new GridLength(1,GridUnitType.Star);
 		titleGrid.RowDefinitions.Add( row );
-		string[] szTits={"Time Logged","Description","Type","Notes","Actioned","From","To","Action","Clear"};
-		for(int i=0;i<9;i++)
+		string[] szTitles={"Time Logged","Description","Type","Notes","Actioned","From","To","Action","Clear"};
+		for(int i=0;i<szTitles.Length;i++)
 		{
 			StackLayout cellStack=new StackLayout();
 			Frame cell=new Frame();
@@ -158,7 +158,7 @@ public partial class messages : ContentPage
 			prcData.HorizontalTextAlignment = TextAlignment.Start;
 			prcData.HorizontalOptions = LayoutOptions.FillAndExpand;
 
-			prcData.Text=szTits[i];
+			prcData.Text=szTitles[i];
 			cell.Content=prcData;
 			cellStack.Children.Add(cell);
 			titleGrid.Children.Add(cellStack);

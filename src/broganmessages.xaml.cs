@@ -126,7 +126,7 @@ namespace EmployeeRota.Views
 
                     string[] Headings = { "Holiday", "From", "To", "Status", "View" };
 
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < Headings.Length; i++)
                     {
                         StackLayout sp2 = new StackLayout();
 

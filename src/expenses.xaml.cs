@@ -60,7 +60,7 @@ public partial class expenses : ContentPage
                 grd.RowDefinitions.Add(rowDef);
 
                 string[] headers = new string[] { "Date", "Description", "Approved" };
-                for (int j = 0; j < 3; j++)
+                for (int j = 0; j < headers.Length; j++)
                 {
                     StackLayout sl = new StackLayout();
                     Label lblGen = new Label();
