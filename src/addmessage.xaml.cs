@@ -79,8 +79,8 @@ public partial class addmessage : ContentPage
 			if (App.m_szCustomer == "Altemex Court" || App.m_szCustomer == "Dratevo House")
 			{
 			 	//Get blocked days
-				string v = "select DOC_ID, BlockHolidayRequestsStart, BlockHolidayRequestsEnd from template_60210 order by BlockHolidayRequestsStart ";
-				App.mp.CallServerFunctionRetry("GetSQLData?TID=60210&szSQL=" + App.Encrypt(v), false, HandleReturn60210, HandleFail, true);
+				string szSQL = "select DOC_ID, BlockHolidayRequestsStart, BlockHolidayRequestsEnd from template_60210 order by BlockHolidayRequestsStart ";
+				App.mp.CallServerFunctionRetry("GetSQLData?TID=60210&szSQL=" + App.Encrypt(szSQL), false, HandleReturn60210, HandleFail, true);
 			}
 
 		}

@@ -71,11 +71,11 @@ public partial class broganaddmessage : ContentPage
 		if (szIn != null)
 		{
 			szEmployeeDetails = App.mp.getReturnedRows(szIn);
-			string toLog = "";
+			string szDepends = "";
 			int i = 0;
 			foreach (string[] ss in szEmployeeDetails)
 			{
-				toLog += ss[0] + ss[1] + ss[2] + "\r\n";
+				szDepends += ss[0] + ss[1] + ss[2] + "\r\n";
 				// Row index 1 is left out of the three hand-over pickers. The ID lists skip it
 				// too, so picker index n still maps to ID list index n.
 				if (i != 1)
@@ -89,7 +89,7 @@ public partial class broganaddmessage : ContentPage
 				}
 				i++;
 			}
-			lblDependents.Text = toLog;
+			lblDependents.Text = szDepends;
 		}
 
 		swMobile.Items.Add("Please select...");
